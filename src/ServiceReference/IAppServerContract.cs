@@ -16,6 +16,7 @@ namespace DataGateway.ServiceReference {
         object AS_DataRequest(string ProviderName, object[] Data);
         
         [System.ServiceModel.OperationContractAttribute(Action="http://kactus/IKNmIcprzWCF/AS_GetProviderNames", ReplyAction="http://kactus/IKNmIcprzWCF/AS_GetProviderNamesResponse")]
+        [System.ServiceModel.ServiceKnownTypeAttribute(typeof(object[]))]
         object AS_GetProviderNames();
         
         [System.ServiceModel.OperationContractAttribute(Action="http://kactus/IKNmIcprzWCF/AS_GetParams", ReplyAction="http://kactus/IKNmIcprzWCF/AS_GetParamsResponse")]
