@@ -56,8 +56,10 @@ namespace DataGateway
             g_valueA = valueA;
             g_valueB = valueB;
 
-            // Replaces the channel without closing the previous one; the old channel is dropped as
-            // it stands.
+            // The previous channel is aborted before it is replaced, so that its connection and
+            // session are released.
+            if (com != null)
+                ((IClientChannel)com).Abort();
             com = new ServiceWrapper<IAppServerContract>(valueA, valueB).Channel;
         }
         private void OnChannelFaulted(object sender, EventArgs e)
