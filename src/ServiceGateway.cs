@@ -43,8 +43,8 @@ namespace DataGateway
         {
             Set_Appserver(g_valueA, g_valueB);
             // A return value of 1 is treated as a failed login and reported with the server's
-            // error text. ProgramLogin returns 0 when the login call itself hits a communication
-            // or timeout error, so that case does not throw here.
+            // error text. ProgramLogin also returns 1 when the login call itself hits a
+            // communication or timeout error, so that case throws here with that error's text.
             if (ProgramLogin(g_data_in, out g_data_out, out g_Txterror) == 1)
             {
                 throw new COMException(g_Txterror);
@@ -348,7 +348,7 @@ namespace DataGateway
 
         /// <summary>
         /// The input is stored before the cast so that InicializaServer can repeat the login. On a
-        /// communication or timeout error this returns 0 with p_data_out set to 0 and the error
+        /// communication or timeout error this returns 1 with p_data_out set to 0 and the error
         /// text, instead of throwing.
         /// </summary>
         public int ProgramLogin(object p_data_in, out object p_data_out,
@@ -376,13 +376,13 @@ namespace DataGateway
             {
                 p_data_out = 0;
                 p_txtError = ex.Message;
-                return 0;
+                return 1;
             }
             catch (TimeoutException ex)
             {
                 p_data_out = 0;
                 p_txtError = ex.Message;
-                return 0;
+                return 1;
             }
             catch (Exception ex)
             {

@@ -236,12 +236,12 @@ public class GatewayTests : IDisposable
     }
 
     [Fact]
-    public void LoginOnALostConnectionReturnsZeroWithTheErrorText()
+    public void LoginOnALostConnectionFailsWithTheErrorText()
     {
         Login();
         RestartServer();
         object dataOut; string error;
-        Assert.Equal(0, Login("clave", out dataOut, out error));
+        Assert.Equal(1, Login("clave", out dataOut, out error));
         Assert.Equal(0, dataOut);
         Assert.NotEmpty(error);
     }
