@@ -523,9 +523,7 @@ namespace DataGateway
             try
             {
                 object[] parg = (Object[])pDataIN;
-                int aux_out = com.GenerarRMT(parg);
-
-                return aux_out;
+                return com.GenerarRMT(parg);
             }
             catch (FaultException ex)
             {
@@ -585,9 +583,9 @@ namespace DataGateway
             {
                 object[] parg = (Object[])pDataIN;
                 object[] aux_out;
-                int aux_out1 = com.EjecutarSQL(parg, out aux_out, out pStError);
+                int ret = com.EjecutarSQL(parg, out aux_out, out pStError);
                 pDataOUT = aux_out;
-                return aux_out1;
+                return ret;
             }
             catch (FaultException ex)
             {
@@ -598,18 +596,18 @@ namespace DataGateway
                 InicializaServer();
                 object[] parg = (Object[])pDataIN;
                 object[] aux_out;
-                int aux_out1 = com.EjecutarSQL(parg, out aux_out, out pStError);
+                int ret = com.EjecutarSQL(parg, out aux_out, out pStError);
                 pDataOUT = aux_out;
-                return aux_out1;
+                return ret;
             }
             catch (TimeoutException ex)
             {
                 InicializaServer();
                 object[] parg = (Object[])pDataIN;
                 object[] aux_out;
-                int aux_out1 = com.EjecutarSQL(parg, out aux_out, out pStError);
+                int ret = com.EjecutarSQL(parg, out aux_out, out pStError);
                 pDataOUT = aux_out;
-                return aux_out1;
+                return ret;
             }
             catch (Exception ex)
             {
