@@ -146,9 +146,7 @@ namespace DataGateway
 
 
             object[] ParametrosX;
-            // The DBNull test is redundant because DBNull is never an object[]; only the array
-            // test decides the branch.
-            if (Params is object[] && !(Params is DBNull))
+            if (Params is object[])
             {
                 ParametrosX = (object[])Params;
             }
