@@ -94,7 +94,7 @@ namespace DataGateway
                 // reported.
                 throw new COMException(ex.Message);
             }
-            catch (CommunicationException ex)
+            catch (CommunicationException)
             {
                 //Indica que el puerto esta cerrado
                 InicializaServer();
@@ -109,7 +109,7 @@ namespace DataGateway
                     return Result;
                 }
             }
-            catch (TimeoutException ex)
+            catch (TimeoutException)
             {
                 InicializaServer();
                 Result = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
@@ -166,7 +166,7 @@ namespace DataGateway
             {
                 throw new COMException(ex.Message);
             }
-            catch (CommunicationException ex)
+            catch (CommunicationException)
             {
                 //Indica que el puerto esta cerrado
                 InicializaServer();
@@ -174,7 +174,7 @@ namespace DataGateway
                 Params = "";
                 return result;
             }
-            catch (TimeoutException ex)
+            catch (TimeoutException)
             {
                 InicializaServer();
                 object result = com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref ParametrosX, ref OwnerData);
@@ -213,7 +213,7 @@ namespace DataGateway
             {
                 throw new COMException(ex.Message);
             }
-            catch (CommunicationException ex)
+            catch (CommunicationException)
             {
                 //Indica que el puerto esta cerrado
                 InicializaServer();
@@ -244,7 +244,7 @@ namespace DataGateway
             {
                 throw new COMException(ex.Message);
             }
-            catch (CommunicationException ex)
+            catch (CommunicationException)
             {
                 //Indica que el puerto esta cerrado
                 InicializaServer();
@@ -269,7 +269,7 @@ namespace DataGateway
             {
                 throw new COMException(ex.Message);
             }
-            catch (CommunicationException ex)
+            catch (CommunicationException)
             {
                 //Indica que el puerto esta cerrado
                 InicializaServer();
@@ -294,7 +294,7 @@ namespace DataGateway
             {
                 throw new COMException(ex.Message);
             }
-            catch (CommunicationException ex)
+            catch (CommunicationException)
             {
                 //Indica que el puerto esta cerrado
                 InicializaServer();
@@ -598,7 +598,7 @@ namespace DataGateway
                 pDataOUT = aux_out;
                 return ret;
             }
-            catch (TimeoutException ex)
+            catch (TimeoutException)
             {
                 InicializaServer();
                 object[] parg = (Object[])pDataIN;
