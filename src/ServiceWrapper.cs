@@ -9,16 +9,16 @@ namespace KactusDiscovery
 {
     /// <summary>
     /// Builds a sessionful client channel for contract T to the application server at
-    /// net.tcp://{valueA}:{valueB}/ (valueA the host name, valueB the TCP port).
+    /// net.tcp://{host}:{port}/.
     /// </summary>
     public class ServiceWrapper<T>
     {
         public T Channel { get; private set; }
 
-        public ServiceWrapper(string valueA, string valueB)
+        public ServiceWrapper(string host, string port)
         {
             var factory = new ChannelFactory<T>(new NetTcpBinding(SecurityMode.None),
-                                                 new EndpointAddress("net.tcp://" + valueA + ":" + valueB + "/"));
+                                                 new EndpointAddress("net.tcp://" + host + ":" + port + "/"));
             KnownTypesOperationBehavior.ApplyTo(factory.Endpoint.Contract);
             Channel = factory.CreateChannel();
         }
